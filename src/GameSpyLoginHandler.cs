@@ -157,8 +157,8 @@ namespace MWLLLauncher
                 // and then hashed with a lowercase name to use the 'static-ness' of each unit in the PC
 
                 // Motherboard serial number
-                ManagementObjectSearcher BoardSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_baseboard");
-                ManagementObjectCollection Boards = BoardSearcher.Get();
+                using ManagementObjectSearcher BoardSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_baseboard");
+                using ManagementObjectCollection Boards = BoardSearcher.Get();
 
                 // Using OfflineInstallationId from SoftwareLicensingProduct WMI Class
                 // This complies to the OS install ID, so if you re-install the OS, this ID will change
@@ -166,7 +166,7 @@ namespace MWLLLauncher
                 // Connect throws if WMI is unavailable, which leads to the empty-hash path.
                 Scope.Connect();
                 ObjectQuery LicenseQuery = new ObjectQuery("SELECT OfflineInstallationId FROM SoftwareLicensingProduct");
-                ManagementObjectSearcher LicenseSearcher = new ManagementObjectSearcher(Scope, LicenseQuery);
+                using ManagementObjectSearcher LicenseSearcher = new ManagementObjectSearcher(Scope, LicenseQuery);
 
                 string Board = string.Empty;
                 string NetCard = string.Empty;
@@ -194,7 +194,8 @@ namespace MWLLLauncher
 
                 // Many licensing products have no OfflineInstallationId. The last non-null value
                 // found is the one kept.
-                foreach (ManagementObject License in LicenseSearcher.Get())
+                using ManagementObjectCollection Licenses = LicenseSearcher.Get();
+                foreach (ManagementObject License in Licenses)
                 {
                     if (License["OfflineInstallationId"] != null)
                     {

@@ -53,7 +53,7 @@ namespace System.Management
     /// <summary>
     /// Runs a WQL query, giving one object of the class named after FROM.
     /// </summary>
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         /// <summary>
         /// Each class's properties and the file below the root that holds each; class and property names are case-insensitive
@@ -89,12 +89,19 @@ namespace System.Management
 
             return new ManagementObjectCollection(new ManagementObject(Properties));
         }
+
+        /// <summary>
+        /// Nothing to release: the stand-in reads files and holds no WMI connection.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>
     /// The objects a query gives.
     /// </summary>
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly ManagementBaseObject[] Objects;
 
@@ -106,6 +113,13 @@ namespace System.Management
         public IEnumerator GetEnumerator()
         {
             return Objects.GetEnumerator();
+        }
+
+        /// <summary>
+        /// Nothing to release: the objects are plain values.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
